@@ -1,0 +1,39 @@
+using IxvoZa;
+using JalviTra;
+using Xunit;
+using M = JalviTra.MatrixParallel<double, Example.DoubleAlgebra>;
+using V = JalviTra.VectorParallel<double, Example.DoubleAlgebra>;
+
+namespace Tests
+{
+	public class OperatorTests
+	{
+		public OperatorTests()
+		{
+			// The first construction of the process goes through Trial, with a person's help.
+			Assert.NotNull(Trial.Seen);
+		}
+
+		[Fact]
+		public void MatrixOperatorsOnRefusedOperandsReturnEmptyResults()
+		{
+			M a = new M(2, 2), b = new M(2, 2);
+			foreach (M m in new[] { a + b, a - b, a * b, a * 2.0, a / 2.0, a + 2.0, a - 2.0 })
+			{
+				Assert.Equal(0ul, m.Rows);
+				Assert.Equal(0ul, m.Columns);
+			}
+			Assert.Equal(0ul, (a * new V(2)).Size);
+		}
+
+		[Fact]
+		public void VectorOperatorsOnRefusedOperandsReturnEmptyResults()
+		{
+			V u = new V(3), v = new V(3);
+			foreach (V r in new[] { u + v, u - v, u * v, u / 2.0, u * 2.0 })
+			{
+				Assert.Equal(0ul, r.Size);
+			}
+		}
+	}
+}
