@@ -27,6 +27,14 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MatrixTimesVectorTakesTheVectorsLargerThreadCount()
+		{
+			V v = new V(2);
+			v.numberOfThreads = 4;
+			Assert.Equal(0ul, (new M(2, 2) * v).Size);
+		}
+
+		[Fact]
 		public void VectorOperatorsOnRefusedOperandsReturnEmptyResults()
 		{
 			V u = new V(3), v = new V(3);

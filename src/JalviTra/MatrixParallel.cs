@@ -235,6 +235,8 @@ namespace JalviTra
 			else numOfThreads = v2.numberOfThreads;
 
 			result.numberOfThreads = numOfThreads;
+			// result is a vector, so the line above resizes VectorParallel's array, not this one.
+			threads = new Thread [numOfThreads];
 
 			Runner[] run = new Runner[numOfThreads];
 
