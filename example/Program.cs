@@ -13,6 +13,7 @@ namespace Example
 		public double Subtract(double a, double b) { return a - b; }
 		public double Multiply(double a, double b) { return a * b; }
 		public double Divide(double a, double b) { return a / b; }
+		public bool IsZero(double a) { return a == 0; }
 	}
 
 	public static class Program
@@ -51,6 +52,11 @@ namespace Example
 			Console.WriteLine("u * v"); (u * v).Print();
 			Console.WriteLine("u / 2"); (u / 2).Print();
 			Console.WriteLine("u * 2"); (u * 2).Print();
+
+			Matrix<double, DoubleAlgebra> lu = new MatrixParallel<double, DoubleAlgebra>(3, 3);
+			a.LU();
+			a.GetLU(ref lu);
+			Console.WriteLine("LU of a"); lu.Print();
 			Console.WriteLine("a's size {0} by {1}, u's size {2}", a.Rows, a.Columns, u.Size);
 		}
 	}

@@ -35,6 +35,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LUOfARefusedMatrixIsEmpty()
+		{
+			M a = new M(3, 3);
+			Matrix<double, Example.DoubleAlgebra> lu = new M(3, 3);
+			a.LU();
+			a.GetLU(ref lu);
+			Assert.Equal(0ul, lu.Rows);
+		}
+
+		[Fact]
 		public void VectorOperatorsOnRefusedOperandsReturnEmptyResults()
 		{
 			V u = new V(3), v = new V(3);

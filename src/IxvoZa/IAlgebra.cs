@@ -10,5 +10,6 @@ namespace IxvoZa
 		T Subtract(T a, T b);
 		T Multiply(T a, T b);
 		T Divide(T a, T b);
+		bool IsZero(T a);
 	}
 }

@@ -415,6 +415,90 @@ namespace JalviTra
 			return result;
 		}
 
+		/// <summary>
+		/// LU factorisation with row swaps. Afterwards matrixLU holds L below the diagonal (its unit
+		/// diagonal implied) and U on and above it, and ps[i] is the original row now at row i.
+		/// </summary>
+		public void LU()
+		{
+			if (Rows != Columns) throw new InsufficientMatrixSize();
+
+			ulong n = Rows;
+			matrixLU = new T[n, n];
+			ps = new ulong[n];
+			for (ulong i = 0; i < n; i ++) 
+			{
+				ps[i] = i;
+				for (ulong j = 0; j < n; j ++) matrixLU[i, j] = matrix[i, j];
+			}
+
+			LUpar = new LUParams[nThreads];
+			if (doneEvents.Length != nThreads) doneEvents = new ManualResetEvent[nThreads];
+			for (int t = 0; t < nThreads; t ++) 
+			{
+				if (doneEvents[t] == null) doneEvents[t] = new ManualResetEvent(false);
+			}
+
+			for (ulong k = 0; k < n; k ++) 
+			{
+				// The first row at or below k with a non-zero entry in column k becomes row k. A
+				// column with no such entry is left as it is.
+				ulong p = k;
+				while (p < n && algebra.IsZero(matrixLU[p, k])) p ++;
+				if (p == n) continue;
+
+				if (p != k)
+				{
+					for (ulong j = 0; j < n; j ++) 
+					{
+						T swap = matrixLU[k, j];
+						matrixLU[k, j] = matrixLU[p, j];
+						matrixLU[p, j] = swap;
+					}
+					ulong row = ps[k];
+					ps[k] = ps[p];
+					ps[p] = row;
+				}
+
+				// Rows k+1 to n-1 are split as the operators split rows; the last worker takes the
+				// remainder.
+				ulong chunk = (n - k - 1) / nThreads;
+				for (ulong t = 0; t < nThreads; t ++) 
+				{
+					ulong from = k + 1 + t * chunk;
+					ulong to = t == nThreads - 1ul ? n : from + chunk;
+					LUpar[t] = new LUParams(from, to, k, n, t);
+					doneEvents[t].Reset();
+					ThreadPool.QueueUserWorkItem(EliminateRows, LUpar[t]);
+				}
+
+				// WaitHandle.WaitAll is refused on STA threads, so the events are waited on in turn.
+				for (int t = 0; t < nThreads; t ++) 
+				{
+					doneEvents[t].WaitOne();
+				}
+			}
+		}
+
+		/// <summary>
+		/// One LU worker: for each row i in [From, To), stores the multiplier a[i,K] / a[K,K] in
+		/// a[i,K] and subtracts multiplier times row K from the rest of row i.
+		/// </summary>
+		private void EliminateRows(object state)
+		{
+			LUParams par = (LUParams)state;
+			for (ulong i = par.From; i < par.To; i ++) 
+			{
+				T multiplier = algebra.Divide(matrixLU[i, par.K], matrixLU[par.K, par.K]);
+				matrixLU[i, par.K] = multiplier;
+				for (ulong j = par.K + 1; j < par.N; j ++) 
+				{
+					matrixLU[i, j] = algebra.Subtract(matrixLU[i, j], algebra.Multiply(multiplier, matrixLU[par.K, j]));
+				}
+			}
+			doneEvents[par.threadId].Set();
+		}
+
 		private partial class Runner
 		{
 			/// <summary>
