@@ -1,5 +1,4 @@
 using IxvoZa;
-using JalviTra;
 using Xunit;
 using M = JalviTra.MatrixParallel<double, Example.DoubleAlgebra>;
 using V = JalviTra.VectorParallel<double, Example.DoubleAlgebra>;
