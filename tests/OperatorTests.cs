@@ -52,5 +52,14 @@ namespace Tests
 				Assert.Equal(0ul, r.Size);
 			}
 		}
+
+		[Fact]
+		public void VectorsCompareWithNull()
+		{
+			V u = new V(3);
+			Assert.False(u == null);
+			Assert.False(null == u);
+			Assert.True(u != null);
+		}
 	}
 }

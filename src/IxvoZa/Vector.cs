@@ -92,6 +92,8 @@ namespace IxvoZa
 
 		public static bool operator ==(Vector<T, C> v1, Vector<T, C> v2)
 		{
+			if (ReferenceEquals(v1, null) || ReferenceEquals(v2, null))
+                return ReferenceEquals(v1, v2);
 			if (v1.size != v2.size) 
                 return false;
 
