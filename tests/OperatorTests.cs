@@ -1,4 +1,5 @@
 using IxvoZa;
+using System.Threading;
 using Xunit;
 using M = JalviTra.MatrixParallel<double, Example.DoubleAlgebra>;
 using V = JalviTra.VectorParallel<double, Example.DoubleAlgebra>;
@@ -60,6 +61,30 @@ namespace Tests
 			Assert.False(u == null);
 			Assert.False(null == u);
 			Assert.True(u != null);
+		}
+
+		[Fact]
+		public void ConstructionsOnAnotherThreadLeaveAnOperatorsThreadsAlone()
+		{
+			M a = new M(2, 2);
+			V u = new V(3);
+			a.numberOfThreads = u.numberOfThreads = 8;
+			bool done = false;
+			Thread other = new Thread(() => { while (!Volatile.Read(ref done)) { new M(2, 2); new V(3); } });
+			other.Start();
+			try
+			{
+				for (int i = 0; i < 100; i ++)
+				{
+					Assert.Equal(0ul, (a + a).Rows);
+					Assert.Equal(0ul, (u + u).Size);
+				}
+			}
+			finally
+			{
+				Volatile.Write(ref done, true);
+				other.Join();
+			}
 		}
 	}
 }

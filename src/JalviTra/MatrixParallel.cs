@@ -10,9 +10,10 @@ namespace JalviTra
 		/// </summary>
 		private ushort nThreads;
 		/// <summary>
-		/// Static and shared by all MatrixParallel instances with the same T and C. The setter
-		/// replaces it with a new array.
+		/// Static, one array per calling thread, shared by all MatrixParallel instances with the
+		/// same T and C on that thread. The setter replaces it with a new array.
 		/// </summary>
+		[System.ThreadStatic]
 		private static Thread[] threads;
 
 		private LUParams[] LUpar;

@@ -10,9 +10,10 @@ namespace JalviTra
 		/// </summary>
 		private ushort nThreads;
 		/// <summary>
-		/// Static, so one array is shared by every VectorParallel with the same T and C. Each
-		/// setter call replaces it with a new array of the new length.
+		/// Static, one array per calling thread, shared by every VectorParallel with the same T and
+		/// C on that thread. Each setter call replaces it with a new array of the new length.
 		/// </summary>
+		[System.ThreadStatic]
 		private static Thread[] threads;
 
 
@@ -53,7 +54,7 @@ namespace JalviTra
 			if (v1.numberOfThreads >= v2.numberOfThreads) numOfThreads = v1.numberOfThreads;
 			else numOfThreads = v2.numberOfThreads;
 
-			// Setting this also resizes the shared static thread array to numOfThreads, so the
+			// Setting this also resizes this thread's static thread array to numOfThreads, so the
 			// indexing below stays in range.
 			result.numberOfThreads = numOfThreads;
 
