@@ -115,7 +115,7 @@ namespace IxvoZa
 		private static double opacity_incr = 0.01;
 		private static  double opacity_decr = 0.01;
 		private static int counter = 0;
-		private static bool a = false;
+		private static bool closeRequested = false;
 		public static bool allow = true;
 		public static bool runnedOnce = false;
 		private static void ShowForm()
@@ -144,7 +144,7 @@ namespace IxvoZa
 			// thread's loop ends after the fade-out.
 			if (mThread.ThreadState != System.Threading.ThreadState.Stopped){
 			System.Threading.Thread.Sleep(5000);
-			a = true;
+			closeRequested = true;
 			mThread.Join();
 			}
 		}
@@ -153,7 +153,7 @@ namespace IxvoZa
 			
 			counter += timer.Interval;
 			
-			if (a){
+			if (closeRequested){
 				button1.Text = "Press to continue>>>";
 				button1.Enabled = true;
 			}
@@ -164,7 +164,7 @@ namespace IxvoZa
 			}
 			else {
 
-		if (a){	
+		if (closeRequested){	
 					if (button1.Enabled == false) button1.Enabled = true;
 					if (Opacity > 0)
 						Opacity+=opacity_incr;
